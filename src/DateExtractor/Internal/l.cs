@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+internal sealed class StringTable
+{
+    public static string Get(int offset)
+    {
+        return StringTable.Store.Instance.Lookup(offset);
+    }
+    public static string Decode(int key)
+    {
+        char[] d = "=</,+".ToCharArray();
+        char[] b = d;
+        int c = b.Length;
+        while (--c >= 0)
+        {
+            b[c] = (char)(b[c] ^ 127 ^ key);
+        }
+        return new string(b);
+    }
+    private delegate string Decoder(int key);
+    private sealed class Store
+    {
+        private static readonly StringTable.Decoder decoder;
+        public static readonly StringTable.Store Instance;
+        private Dictionary<int, string> strings;
+        static Store()
+        {
+            StringTable.Store.decoder = new StringTable.Decoder(StringTable.Decode);
+            StringTable.Store.Instance = new StringTable.Store();
+        }
+        private Store()
+        {
+            Assembly assembly = typeof(StringTable.Store).GetTypeInfo().Assembly;
+            Stream resource = assembly.GetManifestResourceStream(decoder(0));
+            MemoryStream data = ae.hc(resource);
+            long length = data.Length;
+            BinaryReader reader = new BinaryReader(data);
+            strings = new Dictionary<int, string>();
+            while (data.Position < length)
+            {
+                strings.Add(((int)data.Position + 76) ^ 27946, reader.ReadString());
+            }
+        }
+        public string Lookup(int offset)
+        {
+            return strings[offset];
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DateExtractor.Interfaces
+{
+    internal interface ICloneable
+    {
+        object Clone();
+    }
+}
