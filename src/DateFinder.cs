@@ -64,6 +64,7 @@ namespace DateExtractor
         public void LoadText(string text)
         {
             originalText = text;
+            this.text = text;
         }
 
         internal void Reset()

@@ -253,7 +253,7 @@ namespace DateExtractor
 
             if (amPmWord != null)
             {
-                if (string.Compare(amPmWord.Text, "pm", StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(amPmWord.Text, "am", StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     if (hour.HasValue && hour == 12 && hour.HasValue)
                         hour = 0;

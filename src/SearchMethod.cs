@@ -1,0 +1,8 @@
+namespace DateExtractor
+{
+    internal enum SearchMethod
+    {
+        KClustering,
+        Regex
+    }
+}
