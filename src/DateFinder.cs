@@ -149,7 +149,7 @@ namespace DateExtractor
             if (index % 1 == 0)
             {
                 var i = Convert.ToInt32(index);
-                return (list[i].Data.Position + list[i + 1].Data.Position)/2;
+                return (list[i].Data.Position + list[i + 1].Data.Position)/2d;
             }
             return list[Convert.ToInt32(Math.Ceiling(index))].Data.Position;
         }
@@ -173,6 +173,7 @@ namespace DateExtractor
 
         public DateTime Execute()
         {
+            topHits.Clear();
             var searchConfigurations = new List<SearchConfiguration>()
             {
                 // Find all the months first, then use months as a guideline for

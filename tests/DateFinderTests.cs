@@ -23,6 +23,7 @@ namespace DateExtractor.Tests
             var day = new DateTime(Year, 3, 13).DayOfWeek;
             Assert.Equal(new DateTime(Year, 3, 13, 12, 0, 0),
                 Load($"The meeting is on {day} March 13th {Year}.").Execute());
+            Assert.Equal(DateTime.Today.AddHours(12), Load("Lunch today").Execute());
         }
 
         [Fact]

@@ -298,22 +298,22 @@ namespace DateExtractor.Processing.Words
                         bool noNext = precedingWord == null || string.Compare(precedingWord.Text, "next", StringComparison.OrdinalIgnoreCase) != 0;
                         if (noNext)
                         {
-                            DateTime tomorrow = DateTime.Today.AddDays(1);
+                            DateTime today = DateTime.Today;
                             word.wordType = DateWordType.Day;
-                            word.numericValue = tomorrow.Day;
+                            word.numericValue = today.Day;
                             word.pseudoWord = true;
                             word.matchConfidence = DateWordConfidence.Maybe;
 
                             var monthWord = new Word(word);
                             monthWord.wordType = DateWordType.Month;
-                            monthWord.numericValue = tomorrow.Month;
+                            monthWord.numericValue = today.Month;
                             monthWord.pseudoWord = true;
                             monthWord.matchConfidence = DateWordConfidence.Maybe;
                             collection.Add(monthWord);
 
                             var yearWord = new Word(word);
                             yearWord.wordType = DateWordType.Year;
-                            yearWord.numericValue = tomorrow.Year;
+                            yearWord.numericValue = today.Year;
                             yearWord.pseudoWord = true;
                             yearWord.matchConfidence = DateWordConfidence.Maybe;
                             collection.Add(yearWord);

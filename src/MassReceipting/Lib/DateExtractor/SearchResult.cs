@@ -59,9 +59,9 @@ namespace DateExtractor
                                 score += .5;
                                 break;
                         }
-
-                        score += Breadth;
                     }
+
+                    score += Breadth;
 
                     return score.Value;
                 }
@@ -150,7 +150,7 @@ namespace DateExtractor
         public void AddCandidate(List<Word> words)
         {
             primeCandidate = null;
-            allCandidates.Add(new Candidate() { Words = words, ConvertedDate = FindDate(words) });
+            allCandidates.Add(new Candidate() { ConvertedDate = FindDate(words), Words = words });
         }
 
         private DateTime FindDate(List<Word> words)
