@@ -10,14 +10,13 @@ internal sealed class StringTable
     }
     public static string Decode(int key)
     {
-        char[] d = "=</,+".ToCharArray();
-        char[] b = d;
-        int c = b.Length;
-        while (--c >= 0)
+        char[] chars = "=</,+".ToCharArray();
+        int index = chars.Length;
+        while (--index >= 0)
         {
-            b[c] = (char)(b[c] ^ 127 ^ key);
+            chars[index] = (char)(chars[index] ^ 127 ^ key);
         }
-        return new string(b);
+        return new string(chars);
     }
     private delegate string Decoder(int key);
     private sealed class Store
@@ -34,7 +33,7 @@ internal sealed class StringTable
         {
             Assembly assembly = typeof(StringTable.Store).GetTypeInfo().Assembly;
             Stream resource = assembly.GetManifestResourceStream(decoder(0));
-            MemoryStream data = ae.hc(resource);
+            MemoryStream data = StreamHelper.ToMemoryStream(resource);
             long length = data.Length;
             BinaryReader reader = new BinaryReader(data);
             strings = new Dictionary<int, string>();

@@ -1,11 +1,11 @@
 using System.IO;
 
-internal static class ae
+internal static class StreamHelper
 {
     /// <summary>
     /// Copies a stream into a new MemoryStream, returned at position 0
     /// </summary>
-    public static MemoryStream hc(Stream stream)
+    public static MemoryStream ToMemoryStream(Stream stream)
     {
         var data = new MemoryStream();
         stream.CopyTo(data);
