@@ -191,7 +191,6 @@ namespace DateExtractor
             {
                 var result = FindDate(dateSearchConfiguration);
                 result.CalculateScore();
-                var finalCandidate = result.PrimeCandidate;
                 allResults.Add(result);
             }
 

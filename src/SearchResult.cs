@@ -255,18 +255,18 @@ namespace DateExtractor
             {
                 if (string.Compare(amPmWord.Text, "am", StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    if (hour.HasValue && hour == 12 && hour.HasValue)
+                    if (hour.HasValue && hour == 12)
                         hour = 0;
                 }
                 else
                 {
-                    if (hour.HasValue && hour < 12 && hour.HasValue)
+                    if (hour.HasValue && hour < 12)
                         hour = hour + 12;
                 }
             }
             else
             {
-                if (hour.HasValue && hour < 12 && hour.HasValue)
+                if (hour.HasValue && hour < 12)
                     hour = hour + 12;
             }
 

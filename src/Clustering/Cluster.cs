@@ -79,10 +79,8 @@ namespace DateExtractor.Clustering
 
         public void AddObservation(Observation<T> observation)
         {
-            var oldCluster = observation.Cluster;
-            var thisCluster = this;
             // Already on this cluster, nothing to do
-            if (oldCluster != thisCluster)
+            if (observation.Cluster != this)
             {
                 observations.Add(observation);
                 if (observation.Cluster != null)

@@ -104,19 +104,19 @@ namespace DateExtractor.Processing.Words
             };
             numericRegex = new Regex(@"^(0?[1-9]|[1-2][0-9]|3[0-1])(st|nd|rd|th)?[,;.]?$");
 
-            var monthList = new List<string>();
+            var names = new List<string>();
             foreach (string key in monthMap.Keys)
             {
-                monthList.Add(key);
+                names.Add(key);
             }
-            months = monthList.ToArray();
+            months = names.ToArray();
 
-            monthList.Clear();
+            names.Clear();
             foreach (string key in dowMap.Keys)
             {
-                monthList.Add(key);
+                names.Add(key);
             }
-            daysOfWeek = monthList.ToArray();
+            daysOfWeek = names.ToArray();
         }
 
         #endregion
