@@ -6,7 +6,7 @@ internal sealed class StringTable
 {
     public static string Get(int offset)
     {
-        return StringTable.Store.Instance.Lookup(offset);
+        return Store.Instance.Lookup(offset);
     }
     public static string Decode(int key)
     {
@@ -21,17 +21,17 @@ internal sealed class StringTable
     private delegate string Decoder(int key);
     private sealed class Store
     {
-        private static readonly StringTable.Decoder decoder;
-        public static readonly StringTable.Store Instance;
+        private static readonly Decoder decoder;
+        public static readonly Store Instance;
         private Dictionary<int, string> strings;
         static Store()
         {
-            StringTable.Store.decoder = new StringTable.Decoder(StringTable.Decode);
-            StringTable.Store.Instance = new StringTable.Store();
+            decoder = new Decoder(Decode);
+            Instance = new Store();
         }
         private Store()
         {
-            Assembly assembly = typeof(StringTable.Store).GetTypeInfo().Assembly;
+            Assembly assembly = typeof(Store).GetTypeInfo().Assembly;
             Stream resource = assembly.GetManifestResourceStream(decoder(0));
             MemoryStream data = StreamHelper.ToMemoryStream(resource);
             long length = data.Length;
