@@ -45,7 +45,6 @@ namespace DateExtractor.Processing.Words
 
         static Word()
         {
-            daysOfWeek = null;
             dowMap = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase) {
                 { "Sunday", 0 },
                 { "Sun", 0 },
@@ -95,7 +94,6 @@ namespace DateExtractor.Processing.Words
                 { "dec", 12 },
             };
 
-            months = null;
             timeRegex = new Regex(@"^(1[0-2]|[0-9]):[0-5][0-9]$");
             simpleDateRegex = new Regex(@"^(?<month>(0[1-9]|1[0-2]))[/\\.](?<day>0[1-9]|[1-2][0-9]|3[0-1])([/\\.](?<year>[0-9]{4}|[0-9]{2}))?$");
             amPm = new string[] {
@@ -327,10 +325,10 @@ namespace DateExtractor.Processing.Words
 
         private static DateTime FindNextDayOfWeek(DateTime basisDate, int dayOfWeek)
         {
-            var monday = basisDate.AddDays(7);
-            int days = dayOfWeek - (int)monday.DayOfWeek;
+            var nextWeek = basisDate.AddDays(7);
+            int days = dayOfWeek - (int)nextWeek.DayOfWeek;
 
-            return monday.AddDays(days);
+            return nextWeek.AddDays(days);
         }
 
         private static int GetNumericDoWValue(string day)
