@@ -187,8 +187,7 @@ namespace DateExtractor.Processing.Words
 
                 if (precedingWord != null && string.Compare(precedingWord.Text, "next", StringComparison.CurrentCultureIgnoreCase) == 0)
                 {
-                    var date = DateTime.Now;
-                    date = FindNextDayOfWeek(date, word.NumericValue.Value);
+                    var date = FindNextDayOfWeek(DateTime.Now, word.NumericValue.Value);
 
                     var dayWord = new Word(word);
                     dayWord.wordType = DateWordType.Day;
@@ -278,8 +277,8 @@ namespace DateExtractor.Processing.Words
                             {
                                 var wordYear = new Word(word);
                                 wordYear.wordType = DateWordType.Year;
-                                wordYear.numericValue = int.Parse(match.Groups["year"].Value);
-                                if (wordYear.numericValue < 100 && wordYear.numericValue != null)
+                                wordYear.numericValue = int.Parse(year);
+                                if (wordYear.numericValue < 100)
                                 {
                                     wordYear.numericValue += 2000;
                                 }
